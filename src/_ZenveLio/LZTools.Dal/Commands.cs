@@ -7,43 +7,30 @@ namespace LZTools.Dal
     public interface ICommands
     {
         IDataReader ExecuteReader(ConfigSet config, string cmdText);
-        DataSet ExecuteQuery(ConfigSet config, string cmdText);
-        DataSet ExecuteQuery(ConfigSet config, string cmdText, Pair[] pairs);
-        DataSet ExecuteQuery(ConfigSet config, PagedInfo pi, string cmdText);
-        DataSet ExecuteQuery(ConfigSet config, PagedInfo pi, string cmdText, Pair[] pairs);
+        DataSet ExecuteQuery(ConfigSet config, string cmdText, Pair[] pairs = null);
+        DataSet ExecuteQuery(ConfigSet config, PagedInfo pi, string cmdText, Pair[] pairs = null);
         string ExecuteScalarStr(ConfigSet config, string cmdText, CommandType type);
         int ExecuteScalarInt(ConfigSet config, string cmdText, CommandType type);
-        int ExecuteNonQuery(ConfigSet config, string cmdText);
-        int ExecuteNonQuery(ConfigSet config, string cmdText, CommandType type, Pair[] pairs);
+        int ExecuteNonQuery(ConfigSet config, string cmdText, CommandType type = CommandType.Text, Pair[] pairs = null);
         int TransactionCommit(ConfigSet config, string[] cmdTexts);
     }
 
-    // 通过 ADO.NET 的 DbProviderFactories 执行命令, 每次调用打开一个连接
+    // 经 ADO.NET 执行命令, 每次调用用一个新连接
     public class Commands : ICommands
     {
-        private ConfigSet config;
+        // 各 DataProviderType 的提供程序名, 工厂由使用本库的程序注册
+        private static readonly string[] providerNames = { "System.Data.SqlClient" };
 
+        // 配置由每次调用传入
         public Commands(ConfigSet config)
         {
-            this.config = config;
-        }
-
-        // 取得数据提供程序工厂 (由使用本库的程序注册)
-        private static DbProviderFactory GetFactory(DataProviderType type)
-        {
-            switch (type)
-            {
-                case DataProviderType.SqlServer: return DbProviderFactories.GetFactory("System.Data.SqlClient");
-                default: throw new NotSupportedException(type.ToString());
-            }
         }
 
         // 打开连接, 建立带参数的命令
-        private DbCommand CreateCommand(ConfigSet cs, string cmdText, CommandType type, Pair[] pairs)
+        private DbCommand CreateCommand(ConfigSet config, string cmdText, CommandType type, Pair[] pairs)
         {
-            cs = cs ?? config;
-            DbConnection conn = GetFactory(cs.ProviderType).CreateConnection();
-            conn.ConnectionString = cs.ConnectionString;
+            DbConnection conn = DbProviderFactories.GetFactory(providerNames[(int)config.ProviderType]).CreateConnection();
+            conn.ConnectionString = config.ConnectionString;
             DbCommand command = conn.CreateCommand();
             command.CommandText = cmdText;
             command.CommandType = type;
@@ -58,6 +45,7 @@ namespace LZTools.Dal
             return command;
         }
 
+        // 关闭读取器时关闭连接
         public IDataReader ExecuteReader(ConfigSet config, string cmdText)
         {
             DbCommand command = CreateCommand(config, cmdText, CommandType.Text, null);
@@ -72,23 +60,13 @@ namespace LZTools.Dal
             }
         }
 
-        public DataSet ExecuteQuery(ConfigSet config, string cmdText)
-        {
-            return ExecuteQuery(config, null, cmdText, null);
-        }
-
-        public DataSet ExecuteQuery(ConfigSet config, string cmdText, Pair[] pairs)
+        public DataSet ExecuteQuery(ConfigSet config, string cmdText, Pair[] pairs = null)
         {
             return ExecuteQuery(config, null, cmdText, pairs);
         }
 
-        public DataSet ExecuteQuery(ConfigSet config, PagedInfo pi, string cmdText)
-        {
-            return ExecuteQuery(config, pi, cmdText, null);
-        }
-
         // 有分页信息时只取该页的行
-        public DataSet ExecuteQuery(ConfigSet config, PagedInfo pi, string cmdText, Pair[] pairs)
+        public DataSet ExecuteQuery(ConfigSet config, PagedInfo pi, string cmdText, Pair[] pairs = null)
         {
             DataSet ds = new DataSet();
             using (DbCommand command = CreateCommand(config, cmdText, CommandType.Text, pairs))
@@ -121,12 +99,7 @@ namespace LZTools.Dal
             return Convert.ToInt32(ExecuteScalar(config, cmdText, type));
         }
 
-        public int ExecuteNonQuery(ConfigSet config, string cmdText)
-        {
-            return ExecuteNonQuery(config, cmdText, CommandType.Text, null);
-        }
-
-        public int ExecuteNonQuery(ConfigSet config, string cmdText, CommandType type, Pair[] pairs)
+        public int ExecuteNonQuery(ConfigSet config, string cmdText, CommandType type = CommandType.Text, Pair[] pairs = null)
         {
             using (DbCommand command = CreateCommand(config, cmdText, type, pairs))
             using (command.Connection)

@@ -1,5 +1,3 @@
-using System;
-
 namespace LZTools.Dal
 {
     // 数据库类型
@@ -9,7 +7,6 @@ namespace LZTools.Dal
     }
 
     // 数据库连接配置
-    [Serializable]
     public class ConfigSet
     {
         public DataProviderType ProviderType;
@@ -23,7 +20,6 @@ namespace LZTools.Dal
     }
 
     // 参数名和参数值
-    [Serializable]
     public class Pair
     {
         public string Name;
@@ -37,7 +33,6 @@ namespace LZTools.Dal
     }
 
     // 分页信息, 第一页为 1
-    [Serializable]
     public class PagedInfo
     {
         public int PageIndex;
