@@ -1,6 +1,6 @@
 #!/usr/bin/env dotnet
 #:package Npgsql@10.0.3
-#:project ../src/_ZenveLio/Biz/02/Cm.SRV
+#:project ../src/Cm.SRV
 #:include ../stubs/SqlClientStandIn.cs
 #:property AppConfig=../App.config
 using System.Data;
