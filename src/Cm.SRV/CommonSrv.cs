@@ -19,9 +19,7 @@ namespace Cm.SRV
         // 定义静态配置文件
         static CommonSrv()
         { 
-            string con = ConfigurationManager.AppSettings["MainConnectionString"]; 
-            DataProviderType type = DataProviderType.SqlServer;
-            config = new ConfigSet(type, con);
+            config = new ConfigSet(DataProviderType.SqlServer, ConfigurationManager.AppSettings["MainConnectionString"]);
             cmd = new Commands(config); 
 		}
 
@@ -123,44 +121,38 @@ namespace Cm.SRV
 
         public static int ExecuteNonQuery(string cmdText)
         {
-            int r = 0;
             if (cmdText == null || cmdText.Length == 0) return -1;
             try
             {
-                r = cmd.ExecuteNonQuery(config, cmdText);
+                return cmd.ExecuteNonQuery(config, cmdText);
             }
             catch (Exception) {
 				throw;
 			}
-            return r;
         }
 		
         public static int ExecuteNonQuery(string cmdText, Pair[] pairs)
         {
-            int r = 0;
             if (cmdText == null || cmdText.Length == 0) return -1;
             try
             {
-                r = cmd.ExecuteNonQuery(config, cmdText, CommandType.Text, pairs);
+                return cmd.ExecuteNonQuery(config, cmdText, CommandType.Text, pairs);
             }
             catch {
 				throw;
 			}
-            return r;
         }
 
         public static int ExecuteNonQuery(System.Collections.Generic.List<string> sqlList)
         {
-            int r = 0;
             if (sqlList == null || sqlList.Count == 0) return -1;
             try
             {
-                r = cmd.TransactionCommit(config, sqlList.ToArray());
+                return cmd.TransactionCommit(config, sqlList.ToArray());
             }
             catch {
 				throw;
 			}
-            return r;
         }
 
         /// <summary>
